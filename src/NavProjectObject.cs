@@ -67,10 +67,9 @@ namespace milavan.BIMDesign.UI
         /// <returns></returns>
         public List<NavFileObject> GetProjectRoadFileSet()
         {
-            // The children found below are not copied in, so this method always returns an empty
-            // list.
             List<NavFileObject> roadFileSet = new List<NavFileObject>();
             var items = this.GetChildrenByType<NavFileObject>();
+            roadFileSet.AddRange(items);
             return roadFileSet;
         }
 
@@ -141,8 +140,9 @@ namespace milavan.BIMDesign.UI
         public static void ModifyProjectInfo(KSJNavAction sender, KSJNavObject actionProvider)
         {
             // If the provider is not a NavProjectObject, CreateFormNavProject receives null and
-            // returns null, and that null is passed on to the form.
-            ProjectInfo projInfo = ProjectInfo.CreateFormNavProject(actionProvider as NavProjectObject);
+            // returns null, and that null is passed on to the form. The active rail point names
+            // the project's file and list entry.
+            ProjectInfo projInfo = ProjectInfo.CreateFormNavProject(actionProvider as NavProjectObject, ProjectManager.Instance.ActiveRailPoint);
             ProjectManager.Instance.ShowCreateProjectFrom(projInfo);
         }
         /// <summary>

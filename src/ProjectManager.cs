@@ -630,6 +630,7 @@ namespace milavan.BIMDesign.UI
             {
                 Directory.CreateDirectory(railPointPath);
             }
+            projectItem.AddCivilItem();
         
             // Refreshing the project redraws the tree and saves the project with its new work
             // site.
@@ -1043,7 +1044,7 @@ namespace milavan.BIMDesign.UI
         public bool ShowCreateProjectFrom(ProjectInfo projecInfo = null)
         {
 
-            CreateProjectForm form = new CreateProjectForm();
+            CreateProjectForm form = new CreateProjectForm(projecInfo);
 
             return form.ShowDialog() == DialogResult.OK;
 

@@ -1,0 +1,28 @@
+CREATE TABLE IF NOT EXISTS projects (
+    id INT AUTO_INCREMENT PRIMARY KEY,
+    name VARCHAR(200) NOT NULL,
+    description VARCHAR(1000)
+) DEFAULT CHARSET = utf8mb4;
+
+CREATE TABLE IF NOT EXISTS rail_points (
+    id INT AUTO_INCREMENT PRIMARY KEY,
+    project_id INT NOT NULL,
+    name VARCHAR(200) NOT NULL,
+    type INT NOT NULL,
+    FOREIGN KEY (project_id) REFERENCES projects (id)
+) DEFAULT CHARSET = utf8mb4;
+
+CREATE TABLE IF NOT EXISTS substation_equipment (
+    id INT AUTO_INCREMENT PRIMARY KEY,
+    substation_code VARCHAR(100) NOT NULL
+) DEFAULT CHARSET = utf8mb4;
+
+CREATE TABLE IF NOT EXISTS substation_frame (
+    id INT AUTO_INCREMENT PRIMARY KEY,
+    substation_code VARCHAR(100) NOT NULL
+) DEFAULT CHARSET = utf8mb4;
+
+CREATE TABLE IF NOT EXISTS substation_site (
+    id INT AUTO_INCREMENT PRIMARY KEY,
+    substation_code VARCHAR(100) NOT NULL
+) DEFAULT CHARSET = utf8mb4;
