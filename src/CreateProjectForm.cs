@@ -62,7 +62,7 @@ namespace milavan.BIMDesign.UI
 
         private static void AddRow(TableLayoutPanel layout, string label, Control control)
         {
-            control.Dock = DockStyle.Fill;
+            control.Anchor = AnchorStyles.Left | AnchorStyles.Right;
             layout.Controls.Add(new Label { Text = label, AutoSize = true, Anchor = AnchorStyles.Left });
             layout.Controls.Add(control);
         }

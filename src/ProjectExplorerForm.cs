@@ -23,7 +23,7 @@ namespace milavan.BIMDesign.UI
         public ProjectExplorerForm()
         {
             Text = "项目资源管理器";
-            Size = new Size(320, 600);
+            Size = new Size(380, 600);
             var toolBar = new ToolStrip();
             toolBar.Items.Add("新建", null, (s, e) => ProjectManager.Instance.ShowCreateProjectFrom());
             toolBar.Items.Add("打开", null, (s, e) => ProjectManager.Instance.OpenProject());
@@ -45,7 +45,6 @@ namespace milavan.BIMDesign.UI
         {
             Show();
             ReLoad();
-            ReLoadProjectList();
         }
 
         public void CloseForm()
@@ -70,6 +69,7 @@ namespace milavan.BIMDesign.UI
                 mTree.Nodes.Add(CreateNode(project));
                 mTree.ExpandAll();
             }
+            ReLoadProjectList();
         }
 
         public void ReLoadProjectList()

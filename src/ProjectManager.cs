@@ -449,6 +449,7 @@ namespace milavan.BIMDesign.UI
 
                 //清除列表
                 ProjectList.Remove(projecInfo);
+                ProjectIniFile.RemoveSection(projecInfo.InISection());
                 if (mExplorerForm != null && !mExplorerForm.IsDisposed)
                 {
                     mExplorerForm.ReLoadProjectList();

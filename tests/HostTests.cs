@@ -56,5 +56,43 @@ namespace Tests
             Assert.Null(ProjectManager.Instance.MainForm);
             Assert.True(explorer.IsDisposed);
         }
+
+        [Fact]
+        public void IconsComeThroughTheImageProviderAndAMissingOneIsAWarning()
+        {
+            IImageProvider images = new NavProjectObject().ImageProvider;
+            Image icon = images.GetImageFromKey(new NavProjectObject().GetIconName());
+            Assert.Equal(new Size(16, 16), icon.Size);
+            Assert.Equal("CSD_Project", icon.Tag);
+            Assert.Equal("Warning", images.GetImageFromKey(new NavFileObject().GetIconName()).Tag);
+            Assert.Equal("CSD_File", new NavFileObject { FileName = "a.DGN" }.GetIconName());
+        }
+
+        private sealed class Settings : CustomTypeDescriptor
+        {
+            public readonly XPropertyDescriptor Level = new XPropertyDescriptor("图层", "", new EditorAttribute(typeof(ElementLevelBrowse), typeof(UITypeEditor)));
+
+            public override PropertyDescriptorCollection GetProperties(System.Attribute[] attributes)
+            {
+                return new PropertyDescriptorCollection(new PropertyDescriptor[] { Level });
+            }
+        }
+
+        [Fact]
+        public void ALevelFieldTakesTheLocatedElementsLevelAndColour()
+        {
+            string root = Start();
+            Session.Instance.NewDesignFile(DesignFile(Path.Combine(root, "e.dgn"), "element\tLevelA\t5", "element\tLevelB\t6"));
+            foreach (bool withIni in new[] { false, true })
+            {
+                var settings = new Settings();
+                var grid = new PropertyGrid { SelectedObject = settings, Tag = withIni ? new KSJIniFile(Path.Combine(root, "a.ini")) : null };
+                var context = (ITypeDescriptorContext)grid.SelectedGridItem;
+
+                Assert.Equal("", new ElementLevelBrowse().EditValue(context, null, ""));
+                Assert.Equal("LevelA", settings.Level.GetValue(null));
+                Assert.Equal(withIni ? (object)5u : null, settings.Level.Tag);
+            }
+        }
     }
 }

@@ -23,6 +23,7 @@ namespace Tests
     public static class Workplace
     {
         private static AddIn sAddIn;
+        private static Timer sWatchdog;
 
         public static string Root { get; private set; }
 
@@ -35,6 +36,11 @@ namespace Tests
             File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "milavanBIMDesign.ini"), ini);
             new KSJIniFile(ini).WriteValue("系统配置", "工作空间", Path.Combine(Root, "workspace"));
             Restart();
+            // A dialog that no test answers is closed, so a broken job fails instead of waiting.
+            sWatchdog?.Dispose();
+            sWatchdog = new Timer { Interval = 5000 };
+            sWatchdog.Tick += (s, e) => Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList().ForEach(f => f.Close());
+            sWatchdog.Start();
             return Root;
         }
 
