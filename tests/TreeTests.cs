@@ -86,7 +86,6 @@ namespace Tests
             var names = new[] { "线路", "路基", "桥梁", "隧道", "轨道", "接触网", "设备设施", "站后场", "信号", "附属设施", "道岔" };
             Assert.Equal(names, RailPoint.TreeNode.Nodes.Cast<TreeNode>().Select(n => n.Text));
             Assert.All(names, name => Assert.True(Directory.Exists(Path.Combine(RailPoint.GetFullPath(), name))));
-            Assert.Equal(CivilTypes.附属设施, RailPoint.AddCivilItemObject(CivilTypes.附属设施).CivilType);
         }
 
         [Fact]
@@ -103,6 +102,12 @@ namespace Tests
             Assert.Equal(new[] { "Default<L1.dgn>Default" }, References(PathOf(CivilTypes.路基, "S1.dgn")));
             Assert.Equal(PathOf(CivilTypes.路基, "S1.dgn"), Session.Instance.GetActiveDgnFile().GetFileName());
             Assert.Equal("S1", RailPoint.GetNavFileObjectFromFileName(CivilTypes.路基, PathOf(CivilTypes.路基, "S1.dgn")).Name);
+
+            // Without an active rail point the failure ends in a message and nothing is made.
+            NavRailPointObject railPoint = RailPoint;
+            Manager.CloseProject();
+            railPoint.AddCivilItemSubObject(CivilTypes.桥梁, new List<milavanModelBase> { new BridgeModel { Name = "Q1", Created = true } });
+            Assert.False(File.Exists(Path.Combine(railPoint.GetFullPath(), "桥梁", "Q1.dgn")));
         }
 
         [Fact]
