@@ -259,8 +259,9 @@ namespace milavan.BIMDesign.UI
             }
 
             // The last existing turnout file found above is reopened so that its own reference
-            // files are attached to the target as well. When no turnout file exists,
-            // daochal_fullname stays empty.
+            // files are attached to the target as well; with no turnout file on disk there is none.
+            if (string.IsNullOrEmpty(daochal_fullname))
+                return true;
             using (DgnFileUtil.KSJUOpenDgnFile file = new DgnFileUtil.KSJUOpenDgnFile(daochal_fullname))
             {
                 DgnModelRef modelRef = file.DgnFile.FindLoadedModelById(file.DgnFile.DefaultModelId);
@@ -342,11 +343,14 @@ namespace milavan.BIMDesign.UI
                 NavCivilItemObject civil_item = ProjectManager.Instance.GetOrCreateRailPointSubFolder(civilType);
                 string seedFile = EBDSystem.Instance.OpenRailTwoSeedFile;
                 bool isOCLSectionType = false, isOCLStationType = false, isSignalType = false;
+                // The flags of each new file, set by the item it is made for.
+                var fileTypeFlags = new Dictionary<NavFileObject, bool[]>();
                 foreach (milavanModelBase item in pSModels)
                 {
                     // Only models already marked as created get a design file; others are skipped.
                     if (!item.Created)
                         continue;
+                    isOCLSectionType = isOCLStationType = isSignalType = false;
 
                     string fileName = item.Name + ".dgn";
 
@@ -619,13 +623,10 @@ namespace milavan.BIMDesign.UI
                                         if ((EBDEnum.CivilTypes.路基 | EBDEnum.CivilTypes.桥梁 | EBDEnum.CivilTypes.隧道 | EBDEnum.CivilTypes.站场 | EBDEnum.CivilTypes.轨道 | EBDEnum.CivilTypes.轨枕 | EBDEnum.CivilTypes.道岔).HasFlag(civilType2))
                                             AttachmentCivilFiles(navFileObj, civilType2);
                                     }
-                                }
-                                // This loop sits outside the null check, so it reads RouteCode
-                                // from electricSystemModel even when the item was not an
-                                // ElectricSystemModel.
-                                foreach (string code in electricSystemModel.RouteCode.Split('_'))
-                                {
-                                    this.AttachmentRouteFile(navFileObj, code);
+                                    foreach (string code in electricSystemModel.RouteCode.Split('_'))
+                                    {
+                                        this.AttachmentRouteFile(navFileObj, code);
+                                    }
                                 }
 
                                 if (navType == EBDEnum.RailPointTypes.DaoChaRailPoint)
@@ -697,11 +698,13 @@ namespace milavan.BIMDesign.UI
                         {
                             DaoChaModel dchmodel = item as DaoChaModel;
                             // Turnout nodes are keyed by the rail point code rather than the
-                            // model's code, so the assignment two lines up is replaced. The cast
-                            // assumes every turnout item is a DaoChaModel.
-                            navFileObj.milavanCode = dchmodel.RailPointCode;
+                            // model's code, so the assignment two lines up is replaced; an item of
+                            // another model keeps its own code.
+                            if (dchmodel != null)
+                                navFileObj.milavanCode = dchmodel.RailPointCode;
                         }
                         lstNavFileObjects.Add(navFileObj);
+                        fileTypeFlags[navFileObj] = new[] { isOCLSectionType, isOCLStationType, isSignalType };
                     }
 
                     ((KSJNavObject)ProjectManager.Instance.ActiveProject).Save();
@@ -750,6 +753,9 @@ namespace milavan.BIMDesign.UI
                                 }
                                 KSJKeyIn.SynchronizedKeyIn("EBDCmd FitAllView");
 
+                                isOCLSectionType = fileTypeFlags[fileobj][0];
+                                isOCLStationType = fileTypeFlags[fileobj][1];
+                                isSignalType = fileTypeFlags[fileobj][2];
                                 switch (civilType)
                                 {
                                     case EBDEnum.CivilTypes.线路:
@@ -785,11 +791,8 @@ namespace milavan.BIMDesign.UI
                                         break;
 
                                     case EBDEnum.CivilTypes.接触网:
-                                        // These flags are set across the whole item loop and never
-                                        // reset, so once one item sets a flag it decides the
-                                        // commands run for every file created in this call.
-                                        // Preconfiguration wins over station, and station wins
-                                        // over section.
+                                        // The file's own item decides: preconfiguration, station
+                                        // or section commands.
                                         if (isOCLSectionType)
                                         {
                                             KSJKeyIn.SynchronizedKeyIn("EBDOCLCmd CreateOCLPreconfiguration");
@@ -854,11 +857,11 @@ namespace milavan.BIMDesign.UI
             NavFolderObject packageFolder = ProjectManager.Instance.GetOrCreatePackageFolder();
             if (packageFolder == null) return null;
 
-            string seedFile = EBDSystem.Instance.OpenRailThreeDSeedFile;
-            // The seed choice is inverted: a ThreeD package gets the two-dimensional seed and
-            // every other type gets the three-dimensional seed.
+            string seedFile = EBDSystem.Instance.OpenRailTwoSeedFile;
+            // A ThreeD package gets the three-dimensional seed and every other type the
+            // two-dimensional seed.
             if (fileType == EBDEnum.FileTypes.ThreeD)
-                seedFile = EBDSystem.Instance.OpenRailTwoSeedFile;
+                seedFile = EBDSystem.Instance.OpenRailThreeDSeedFile;
             // The package file is named after the file type's description, so a second package of
             // the same type gets the same name.
             string newDgnFileName = KSJEnum.GetDescrption(fileType) + ".dgn";

@@ -509,10 +509,9 @@ namespace milavan.BIMDesign.UI
                 return;
             }
 
-            // ActiveProject is assigned here and then passed to SetActiveProject, whose Reset
-            // saves it and clears it before it is assigned back.
-            ActiveProject = NavProjectObject.Load(projectFileName);
-            SetActiveProject(ActiveProject);
+            // SetActiveProject's Reset saves the previous project before the loaded one is
+            // assigned.
+            SetActiveProject(NavProjectObject.Load(projectFileName));
         }
         public void LoadProjectFromDGNFile(string dgnFile)
         {
@@ -547,8 +546,7 @@ namespace milavan.BIMDesign.UI
             // project.
             if (exist != null)
             {
-                ActiveProject = NavProjectObject.Load(exist.GetFileName());
-                SetActiveProject(ActiveProject);
+                SetActiveProject(NavProjectObject.Load(exist.GetFileName()));
             }
             else
             {
@@ -784,6 +782,7 @@ namespace milavan.BIMDesign.UI
             }
             catch (Exception e)
             {
+                throw;
             }
 
         }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -124,7 +125,7 @@ namespace Tests
                 new PreconfigurationModel { Name = "P1", AnchorSectionCode = "A3" });
             Add(CivilTypes.附属设施, new TunnelModel { Name = "U1", milavanCode = "U1", RouteCode = "L2" }, new CommunicationModel { Name = "M1", RouteCode = "L1_L2" });
             Add(CivilTypes.信号, new SignalModel { Name = "G1" });
-            Add(CivilTypes.站后场, new ElectricSystemModel { Name = "E1", RouteCode = "L2" });
+            Add(CivilTypes.站后场, new milavanModelBase { Name = "X" }, new ElectricSystemModel { Name = "E1", RouteCode = "L2" });
             Add(CivilTypes.外部配套, new SubStationStdModel { Name = "B0", milavanCode = "STD", SubstationType = "T", VoltageLevel = "110", SupplyMode = "A" });
 
             Assert.Equal("RP9", RailPoint.GetNavFileObjectFromCivilType(CivilTypes.道岔).Single().milavanCode);
@@ -154,6 +155,13 @@ namespace Tests
             Assert.Equal(new[] { "Default<T1.dgn>Default", "Default<L1.dgn>Default" }, References(PathOf(CivilTypes.桥梁, "Q1.dgn")));
             Assert.Equal(new[] { "Default<Q1.dgn>Default-3D", "Default<T1.dgn>Default-3D", "Default<L1.dgn>Default", "Default<T1.dgn>Default" },
                 References(PathOf(CivilTypes.站后场, "E1.dgn")));
+
+            // With no turnout file on disk each model still gets its file.
+            File.Delete(PathOf(CivilTypes.道岔, "T1.dgn"));
+            Add(CivilTypes.桥梁, new BridgeModel { Name = "Q2" }, new BridgeModel { Name = "Q3" });
+            Assert.Empty(References(PathOf(CivilTypes.桥梁, "Q3.dgn")));
+            Add(CivilTypes.道岔, new milavanModelBase { Name = "T2", milavanCode = "T2" }, new DaoChaModel { Name = "T3", RailPointCode = "RP9" });
+            Assert.Equal(new[] { "T2", "RP9" }, RailPoint.GetNavFileObjectFromCivilType(CivilTypes.道岔).Skip(1).Select(f => f.milavanCode));
         }
 
         [Fact]
@@ -195,6 +203,13 @@ namespace Tests
                 Add(CivilTypes.线路, new milavanModelBase { Name = "L1", milavanCode = "L1" });
                 var models = new List<milavanModelBase> { new TunnelModel { Name = "U1", RouteCode = "L1", Created = true } };
                 RailPoint.AddCivilItemSubObject(CivilTypes.隧道, models, true);
+                RailPoint.AddCivilItemSubObject(CivilTypes.接触网, new List<milavanModelBase>
+                {
+                    new PreconfigurationModel { Name = "P1", AnchorSectionCode = "A3", Created = true },
+                    new OverheadContactLineModel { Name = "C2", OCLType = "站场", RouteCode = "L1", Created = true },
+                    new OverheadContactLineModel { Name = "C1", OCLType = "区间", RouteCode = "L1", Created = true }
+                }, true);
+                models.Insert(0, new CommunicationModel { Name = "M1", RouteCode = "L1", Created = true });
                 RailPoint.AddCivilItemSubObject(CivilTypes.附属设施, models, true);
             }
             finally
@@ -203,6 +218,10 @@ namespace Tests
             }
             Assert.Contains("EBDPSCmd ImportTunnelModel", error.ToString());
             Assert.Contains("EBDCommunicationCmd PlaceTEGEquipment", error.ToString());
+            Assert.Contains("EBDCommunicationCmd PlaceCCBStation", error.ToString());
+            Assert.Contains("EBDOCLCmd CreateOCLSectionCatenary", error.ToString());
+            Assert.Contains("EBDOCLCmd CreateOCLStationCatenary", error.ToString());
+            Assert.Contains("EBDOCLCmd CreateOCLPreconfiguration", error.ToString());
             Assert.DoesNotContain("ImportRouteModel", error.ToString());
             Assert.Equal(PathOf(CivilTypes.附属设施, "U1-通信.dgn"), Session.Instance.GetActiveDgnFile().GetFileName());
         }
@@ -245,6 +264,17 @@ namespace Tests
 
             Answer(dialog => dialog.DialogResult = DialogResult.No);
             Assert.False(Manager.DeleteFolder(drawings));
+            // A file that cannot be deleted (immutable, as root) keeps the folder and its node.
+            string locked = DesignFile(Path.Combine(drawings.GetFullPath(), "a.dgn"));
+            var chattr = new ProcessStartInfo("chattr", "+i \"" + locked + "\"") { UseShellExecute = false };
+            Process.Start(chattr).WaitForExit();
+            Answer(dialog => { dialog.DialogResult = DialogResult.Yes; Answer(error => error.Close()); });
+            bool deleted = Manager.DeleteFolder(drawings);
+            chattr.Arguments = chattr.Arguments.Replace("+i", "-i");
+            Process.Start(chattr).WaitForExit();
+            Assert.False(deleted);
+            Assert.True(File.Exists(locked));
+            Assert.Contains(drawings, RailPoint.GetChildrenByType<NavFolderObject>());
             AnswerYes();
             Assert.True(Manager.DeleteFolder(drawings));
             Assert.False(Directory.Exists(drawings.GetFullPath()));
